@@ -71,6 +71,7 @@ public class CP_Manager : MonoBehaviour
     {   
         FirebaseEditorExtensions.SetEditorDatabaseUrl(FirebaseApp.DefaultInstance, _urlFirebase);
         _reference = FirebaseDatabase.DefaultInstance.RootReference.Child(_branceName);
+        GetIdAnonymous();
         
         GetCrosspromotion();
     }

@@ -184,7 +184,7 @@ public class UiManager : MonoBehaviour
             }
 
             if (CP_Manager.Instance != null)
-                CP_Manager.Instance.PostFailLevel();
+                CP_Manager.Instance.PostLevelFailed();
         }
     }
 
@@ -227,7 +227,7 @@ public class UiManager : MonoBehaviour
             StartCoroutine(ScoreRun(0.02f));
 
             if (CP_Manager.Instance != null)
-                CP_Manager.Instance.PostLevelUp();
+                CP_Manager.Instance.PostLevel(LevelsManager.Instance.LevelNumber);
         }
     }
 

@@ -3,9 +3,9 @@ using System;
 using UnityEngine;
 
 
-public class AdManager : MonoBehaviour
+public class AdsManager : MonoBehaviour
 {
-    public static AdManager Instance;
+    public static AdsManager Instance;
 
     public string bannerId;
     public string videoId;
@@ -29,6 +29,12 @@ public class AdManager : MonoBehaviour
     
     private void Awake()
     {
+        if (Instance != null)
+        {
+            DestroyImmediate(gameObject);
+            return;
+        }
+        DontDestroyOnLoad(gameObject);
         Instance = this;
     }
 
@@ -38,6 +44,13 @@ public class AdManager : MonoBehaviour
         Debug.Log("Unity-Script set admanager");
         Result = false;
         RequestBanner();
+        interstitial = new InterstitialAd(videoId);
+        CheckInterstitialLoaded();
+        RewardBasedVideoAd.Instance.OnAdRewarded += HandleRewardBasedVideoRewarded;
+        RewardBasedVideoAd.Instance.OnAdClosed += HandleRewardBasedVideoClosed;
+        RewardBasedVideoAd.Instance.OnAdFailedToLoad += HandleRewardBasedVideoFailedToLoad;
+        RewardBasedVideoAd.Instance.OnAdLeavingApplication += HandleRewardBasedVideoLeftApplication;
+        LoadRewardVideo();
     }
 
     private void CheckInterstitialLoaded()
@@ -116,7 +129,7 @@ public class AdManager : MonoBehaviour
 
     #region Video Interstitial
 
-    public void ShowVideo()
+    public void ShowInterstitial()
     {
         if (PlayerPrefs.GetInt("NoAds") == 0)
         {
@@ -135,7 +148,7 @@ public class AdManager : MonoBehaviour
 
     #region reward video
 
-    public void ShowReward(Action<bool> callbAction)
+    public void ShowRewardedVideo(Action<bool> callbAction)
     {
         callbackAds = callbAction;
         if (RewardBasedVideoAd.Instance.IsLoaded())

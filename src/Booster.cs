@@ -1,0 +1,1 @@
+public enum Booster { Fireball, Paddle, Limit }
