@@ -124,14 +124,23 @@ public static class Program
     static void Show()
     {
         Console.WriteLine("scene " + Engine.SceneName);
-        foreach (GameObject go in Engine.Objects.Where(o => o.activeInHierarchy))
+        var shown = Engine.Objects.Where(o => o.activeInHierarchy && o.transform.parent?.GetComponent<Button>() == null).ToList();
+        foreach (GameObject go in shown)
         {
             string text = go.GetComponent<Text>()?.text ?? go.GetComponent<TextMeshProUGUI>()?.text;
-            if (!string.IsNullOrEmpty(text) && go.transform.parent?.GetComponent<Button>() == null)
+            if (!string.IsNullOrEmpty(text))
                 Console.WriteLine("  " + go.name + ": " + text.Replace("\n", " "));
         }
-        Console.WriteLine("  buttons: " + string.Join(", ", Buttons().Select(b => b.name + (Caption(b) != null ? " (" + Caption(b) + ")" : "")
-            + (Engine.Clickable(b) ? "" : " [off]"))));
+        Console.WriteLine("  images: " + string.Join(", ", shown.Where(o => o.GetComponent<Image>() != null && o.GetComponent<Button>() == null).Select(o => o.name)));
+        Console.WriteLine("  buttons: " + string.Join(", ", Buttons().Select(b => b.name + (string.IsNullOrEmpty(Caption(b)) ? "" : " (" + Caption(b) + ")")
+            + Marks(b) + (Engine.Clickable(b) ? "" : " [off]"))));
+    }
+
+    // what a button shows beside its text: its active child images, e.g. a level's stars or a bought booster's check
+    static string Marks(Button button)
+    {
+        var marks = button.transform.Cast<Transform>().Where(c => c.gameObject.activeSelf && c.GetComponent<Text>() == null).Select(c => c.name).ToList();
+        return marks.Count > 0 ? " [" + string.Join(" ", marks) + "]" : "";
     }
 
     static System.Collections.Generic.IEnumerable<Button> Buttons() =>

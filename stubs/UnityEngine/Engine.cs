@@ -57,11 +57,8 @@ namespace UnityEngine
             _touch = new Touch { position = new Vector2(x, Screen.height / 4f), phase = phase };
         }
 
-        public static void Release()
-        {
-            if (_touch.HasValue)
-                _touch = new Touch { position = _touch.Value.position, phase = TouchPhase.Ended };
-        }
+        public static void Release() =>
+            _touch = new Touch { position = _touch?.position ?? new Vector2(Screen.width / 2f, Screen.height / 4f), phase = TouchPhase.Ended };
 
         public static void Key(KeyCode key) => _pressed.Add(key);
 
