@@ -131,7 +131,9 @@ public static class Program
             if (!string.IsNullOrEmpty(text))
                 Console.WriteLine("  " + go.name + ": " + text.Replace("\n", " "));
         }
-        Console.WriteLine("  images: " + string.Join(", ", shown.Where(o => o.GetComponent<Image>() != null && o.GetComponent<Button>() == null).Select(o => o.name)));
+        string images = string.Join(", ", shown.Where(o => o.GetComponent<Image>() != null && o.GetComponent<Button>() == null).Select(o => o.name));
+        if (images.Length > 0)
+            Console.WriteLine("  images: " + images);
         Console.WriteLine("  buttons: " + string.Join(", ", Buttons().Select(b => b.name + (string.IsNullOrEmpty(Caption(b)) ? "" : " (" + Caption(b) + ")")
             + Marks(b) + (Engine.Clickable(b) ? "" : " [off]"))));
     }

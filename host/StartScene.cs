@@ -32,7 +32,9 @@ public static class StartScene
 
         GameObject title = Obj("Title");
         Label("Name", title.transform, "Retro");
-        GameObject play = Panel("Popup", title.transform, animated: false);
-        Button("Play", title.transform, Add<ExitPopup>(title, "_popup", play, "Scene", "Map"), "Quit", text: "Play");
+        // the Play button loads the map through ExitPopup.Quit; disabled, its back key stays off the title
+        var play = Add<ExitPopup>(title, "_popup", Panel("Popup", title.transform, animated: false), "Scene", "Map");
+        play.enabled = false;
+        Button("Play", title.transform, play, "Quit", text: "Play");
     }
 }
