@@ -29,9 +29,7 @@ namespace UnityEngine
     public class BoxCollider2D : Collider2D
     {
         public Vector2 size { get; set; } = new Vector2(1, 1);
-        public Vector2 offset { get; set; }
         internal Vector2 Half => new Vector2(size.x * Scale.x / 2, size.y * Scale.y / 2);
-        internal new Vector2 Center => base.Center + new Vector2(offset.x * Scale.x, offset.y * Scale.y);
     }
 
     public class CircleCollider2D : Collider2D
@@ -125,7 +123,7 @@ namespace UnityEngine
                 return hit;
             }
             var box = (BoxCollider2D)b;
-            Vector2 half = box.Half, offset = (a is BoxCollider2D ba ? ba.Center : a.Center) - box.Center;
+            Vector2 half = box.Half, offset = a.Center - box.Center;
             if (a is CircleCollider2D circle)
             {
                 var closest = new Vector2(Mathf.Clamp(offset.x, -half.x, half.x), Mathf.Clamp(offset.y, -half.y, half.y));

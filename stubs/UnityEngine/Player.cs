@@ -21,16 +21,13 @@ namespace UnityEngine
         Began,
         Moved,
         Stationary,
-        Ended,
-        Canceled
+        Ended
     }
 
     public enum KeyCode
     {
         None,
-        Escape,
-        Space,
-        Return
+        Escape
     }
 
     public struct Touch
@@ -184,7 +181,7 @@ namespace UnityEngine
     {
         public bool isDone => true;
         public string error { get; }
-        public byte[] bytes { get; } = new byte[0];
+        readonly byte[] bytes = new byte[0];
 
         public WWW(string url)
         {
@@ -234,11 +231,11 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public AudioClip clip { get; set; }
         public bool mute { get; set; }
-        public bool loop { get; set; }
-        public bool isPlaying { get; private set; }
-        public void Play() => isPlaying = true;
+
+        public void Play()
+        {
+        }
 
         public void PlayOneShot(AudioClip clip)
         {

@@ -64,7 +64,6 @@ namespace UnityEngine.UI
 
     public class Slider : Behaviour
     {
-        public float value { get; set; }
         public float maxValue { get; set; } = 1;
     }
 
