@@ -54,6 +54,7 @@ public static class GameScene
             bonus.AddComponent<Rigidbody2D>().isKinematic = true;
             bonus.AddComponent<SpriteRenderer>().sprite = Art(tag);
             Add<BounusMove>(bonus, "Speed", 2f);
+            bonuses.Add(bonus);
         }
 
         UiManager ui = Ui();

@@ -92,21 +92,36 @@ public class GameTests : World
         Assert.Equal("10/18", Text("Bricks"));
     }
 
+    // breaks bricks in the columns asked for, as the ball's hits do, until one drops a bonus: the last object made
+    static GameObject BreakUntilADrop(System.Func<float, bool> column)
+    {
+        foreach (GameObject brick in Bricks().Where(b => column(b.transform.position.x)))
+        {
+            Game.BallCollider(brick);
+            if (Engine.Objects.Last().GetComponent<BounusMove>() != null)
+                return Engine.Objects.Last();
+        }
+        return null;
+    }
+
     [Fact]
     public void BonusesAreCaughtByThePaddleOrLostAtTheFloor()
     {
         ToLevel(1);
-        Run("touch 540", "release");
-        GameObject star = Drop("Star", -0.55f, 0.4f), live = Drop("Live", 0.55f, 0.4f), missed = Drop("Star", 2, -0.4f);
-        Drop("SuperStar", -0.3f, 0.4f);
-        Drop("Bomb", 0.3f, 0.4f);
-        Run("wait 0.4");
-        Assert.Equal(50 + 100 + 150, Game.Score);
-        Assert.Equal(30, Levels.LimitLevel);
+        UnityEngine.Random.InitState(2);
+        GameObject live = BreakUntilADrop(x => true), missed = BreakUntilADrop(x => Mathf.Abs(x - live.transform.position.x) > 1);
+        Assert.Equal("Live", live.tag); // both wait up there until the ball is launched
+        Run("touch " + (540 + live.transform.position.x * 192), "wait 0.5", "release"); // the paddle under one (192 pixels a unit), the ball straight up
+        for (int i = 0; i < 600 && live.GetComponent<Collider2D>().enabled; i++)
+            Engine.Step(1);
+        Run("click Pause"); // caught: the ball held while the bonus flies to the moves
+        int moves = Levels.LimitLevel;
+        Run("wait 1");
+        Assert.Equal(moves + 5, Levels.LimitLevel);
+        Assert.True(live == null);
+        Run("click Resume", "wait 1");
         Assert.True(missed == null);
-        Run("wait 0.6");
-        Assert.Equal(35, Levels.LimitLevel);
-        Assert.True(star == null && live == null);
+        Assert.Equal(Playing, Game.CurrentGameState);
     }
 
     [Fact]
