@@ -179,6 +179,7 @@ public class GameTests : World
         Run("click Rate");
         Assert.True(Shown("WinPopup") && !Shown("RateUsPopup"));
         Assert.Equal(1, PlayerPrefs.GetInt("rateus"));
+        Assert.Contains("OpenURL https://play.google.com/store/apps/details?id=com.retro.brickbreaker", Output.ToString());
     }
 
     [Fact]

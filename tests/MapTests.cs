@@ -202,7 +202,7 @@ public class MapTests : World
         Assert.False(Shown("PlayPanel"));
     }
 
-    // the rate button only once level 6 is open; the furthest level stays the current one
+    // the rate button, which opens the game's store page, only once level 6 is open; the furthest level stays the current one
     [Fact]
     public void RateButtonAndFurthestLevel()
     {
@@ -213,6 +213,8 @@ public class MapTests : World
         PlayerPrefs.SetInt("6", 1);
         Revisit();
         Assert.True(Shown("RateUs"));
+        Run("click RateUs");
+        Assert.Contains("OpenURL https://play.google.com/store/apps/details?id=com.retro.brickbreaker", Output.ToString());
     }
 
     // once level 5 is won the daily bonus may open by itself (seeded), but not while the promotion is up

@@ -138,8 +138,7 @@ namespace UnityEngine
         OSXPlayer,
         WindowsEditor,
         IPhonePlayer,
-        Android,
-        LinuxPlayer
+        Android
     }
 
     public static class Application
@@ -147,7 +146,7 @@ namespace UnityEngine
         public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
         public static string identifier => "com.retro.brickbreaker";
         public static string version => "1.0";
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+        public static RuntimePlatform platform => RuntimePlatform.Android;
         public static void OpenURL(string url) => Debug.Log("OpenURL " + url);
         public static void Quit() => Engine.QuitRequested = true;
         public static void LoadLevel(string name) => SceneManagement.SceneManager.LoadScene(name);
