@@ -151,6 +151,7 @@ public class AdsManager : MonoBehaviour
     public void ShowRewardedVideo(Action<bool> callbAction)
     {
         callbackAds = callbAction;
+        Result = false;
         if (RewardBasedVideoAd.Instance.IsLoaded())
         {
             RewardBasedVideoAd.Instance.Show();
@@ -177,8 +178,7 @@ public class AdsManager : MonoBehaviour
     private void HandleRewardBasedVideoFailedToLoad(object sender, AdFailedToLoadEventArgs e)
     {
         Debug.Log("Unity-Script HandleRewardBasedVideoFailedToLoad");
-        Result = false;
-        callbackAds.Invoke(false);
+        callbackAds?.Invoke(false);
         LoadRewardVideo();
     }
 
@@ -193,8 +193,8 @@ public class AdsManager : MonoBehaviour
         {
             Result = false;
             callbackAds.Invoke(false);
-            LoadRewardVideo();
         }
+        LoadRewardVideo();
     }
 
     #endregion

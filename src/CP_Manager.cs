@@ -10,6 +10,7 @@ using Firebase.Unity.Editor;
 using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using Firebase.Auth;
+using Firebase.Extensions;
 
 public class CP_Manager : MonoBehaviour
 {  
@@ -79,8 +80,8 @@ public class CP_Manager : MonoBehaviour
     {
         FirebaseAuth auth = FirebaseAuth.DefaultInstance;
 
-        auth.SignInAnonymouslyAsync().ContinueWith(task => {
-            if (task.IsCompleted)
+        auth.SignInAnonymouslyAsync().ContinueWithOnMainThread(task => {
+            if (!task.IsFaulted && !task.IsCanceled)
             {
                 PlayerPrefs.SetString("PlayerId", auth.CurrentUser.UserId);
                 _playerId = auth.CurrentUser.UserId;
@@ -212,8 +213,8 @@ public class CP_Manager : MonoBehaviour
 
     private void GetCrosspromotion()
     {
-        _reference.Child("Downloads").GetValueAsync().ContinueWith(task => {
-            if (task.IsCompleted)
+        _reference.Child("Downloads").GetValueAsync().ContinueWithOnMainThread(task => {
+            if (!task.IsFaulted && !task.IsCanceled)
             {
                 string t = task.Result.Value.ToString();
                 int totalDownloads;
@@ -226,7 +227,7 @@ public class CP_Manager : MonoBehaviour
         });
 
         _reference.Child("Showrandom").GetValueAsync().ContinueWith(task => {
-            if (task.IsCompleted)
+            if (!task.IsFaulted && !task.IsCanceled)
             {
                 Int32.TryParse(task.Result.Value.ToString(), out RandomShow);
                 Debug.Log("Show random " + RandomShow);
@@ -234,14 +235,14 @@ public class CP_Manager : MonoBehaviour
         });
 
         _reference.Child("Clickscp").GetValueAsync().ContinueWith(task => {
-            if (task.IsCompleted)
+            if (!task.IsFaulted && !task.IsCanceled)
             {
                 Int32.TryParse(task.Result.Value.ToString(), out _clicksCp);
                 Debug.Log("Clicks cp " + _clicksCp);
             }
         });
 
-        _reference.Child("Apps").GetValueAsync().ContinueWith(delegate (Task<DataSnapshot> task) {
+        _reference.Child("Apps").GetValueAsync().ContinueWithOnMainThread(delegate (Task<DataSnapshot> task) {
 
             if (task.IsFaulted || task.IsCanceled)
             {
@@ -329,8 +330,8 @@ public class CP_Manager : MonoBehaviour
 
     private void IncreaseDownload(int totalDownloads)
     {      
-        _reference.Child("Downloads").SetValueAsync(totalDownloads).ContinueWith(task => {
-            if (task.IsCompleted)
+        _reference.Child("Downloads").SetValueAsync(totalDownloads).ContinueWithOnMainThread(task => {
+            if (!task.IsFaulted && !task.IsCanceled)
             {
                 PlayerPrefs.SetInt("newplayer", 1);
             }
@@ -406,7 +407,7 @@ public class CP_Manager : MonoBehaviour
     
     private bool canOpenCp()
     {
-        if (string.IsNullOrEmpty(Www.error) && Application.identifier != ImageUrl && !_cpOpened && !PlayerPrefs.HasKey(LinkApp))
+        if (string.IsNullOrEmpty(Www.error) && Application.identifier != LinkApp && !_cpOpened && !PlayerPrefs.HasKey(LinkApp))
         {
             return true;
         }

@@ -202,6 +202,8 @@ public class GameTests : World
         Run("click Again");
         Assert.Equal((NONE, 0, 20, 30), (Game.CurrentGameState, Game.Score, Game.bricksNumber, Levels.LimitLevel));
         Assert.False(Shown("LosePopup"));
+        Run("touch 270", "wait 0.5", "release", "touch 900", "wait 4"); // a new video is offered after the first
+        Assert.True(Shown("LosePopup") && Shown("WatchVideo"));
     }
 
     [Fact]

@@ -160,6 +160,14 @@ public class MapTests : World
         Assert.Equal((64, 64), (image.width, image.height));
         Run("click ClosePromo");
         Assert.False(Shown("PromoPanel"));
+
+        // the only app listed is this game itself: nothing is promoted
+        Engine.Reset();
+        FirebaseDatabase.DefaultInstance.RootReference.Child("Retro/Apps/1/Link").SetValueAsync(Application.identifier);
+        Engine.LoadScene("Start");
+        Run("wait 0.1", "click Play", "wait 1");
+        Assert.Equal("Map", Engine.SceneName);
+        Assert.False(Shown("PromoPanel"));
     }
 
     [Fact]

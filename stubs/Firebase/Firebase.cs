@@ -1,4 +1,5 @@
-// Stands in for Firebase: the app, Auth's anonymous sign-in, Analytics (prints its events) and the editor's database URL (only recorded). No network.
+// Stands in for Firebase: the app, Auth's anonymous sign-in, Analytics (prints its events), the editor's database URL (only recorded)
+// and the task extension that continues on the main thread, here the frame loop. No network.
 using System;
 using System.Threading.Tasks;
 using UnityEngine;
@@ -25,6 +26,22 @@ namespace Firebase.Unity.Editor
         public static void SetEditorDatabaseUrl(this FirebaseApp app, string url)
         {
             app.databaseUrl = url;
+        }
+    }
+}
+
+namespace Firebase.Extensions
+{
+    public static class TaskExtension
+    {
+        public static Task ContinueWithOnMainThread(this Task task, Action<Task> continuation)
+        {
+            return task.ContinueWith(continuation, Engine._scheduler);
+        }
+
+        public static Task ContinueWithOnMainThread<T>(this Task<T> task, Action<Task<T>> continuation)
+        {
+            return task.ContinueWith(continuation, Engine._scheduler);
         }
     }
 }

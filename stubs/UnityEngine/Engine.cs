@@ -25,7 +25,7 @@ namespace UnityEngine
         static readonly List<Button> _clicks = new List<Button>();
         static readonly HashSet<KeyCode> _pressed = new HashSet<KeyCode>();
         static readonly Dictionary<(Type, string), MethodInfo> _methods = new Dictionary<(Type, string), MethodInfo>();
-        static readonly LoopScheduler _scheduler = new LoopScheduler();
+        internal static readonly LoopScheduler _scheduler = new LoopScheduler();
         static string _pendingScene;
         static float _fixedTime;
 
@@ -271,7 +271,7 @@ namespace UnityEngine
             coroutine._www = current as WWW;
         }
 
-        class LoopScheduler : TaskScheduler
+        internal class LoopScheduler : TaskScheduler
         {
             readonly Queue<Task> _queue = new Queue<Task>();
 
