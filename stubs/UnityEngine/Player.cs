@@ -55,7 +55,8 @@ namespace UnityEngine
     {
         public float orthographicSize { get; set; } = 5;
 
-        public static Camera main => Object.FindObjectOfType<Camera>();
+        public static Camera main => Engine._objects.Where(go => go.activeInHierarchy && go.tag == "MainCamera")
+            .Select(go => go.GetComponent<Camera>()).FirstOrDefault(c => c != null);
 
         public Vector3 ScreenToWorldPoint(Vector3 point)
         {
