@@ -16,6 +16,15 @@ public static class Build
         return go;
     }
 
+    // the scene's camera: tagged MainCamera, ten units behind the play field
+    public static void MainCamera()
+    {
+        GameObject cam = Obj("Main Camera");
+        cam.tag = "MainCamera";
+        cam.transform.position = new Vector3(0, 0, -10);
+        cam.AddComponent<Camera>().orthographicSize = 5;
+    }
+
     public static T Add<T>(GameObject go, params object[] fields) where T : Component, new()
     {
         T component = go.AddComponent<T>();

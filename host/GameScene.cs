@@ -10,10 +10,7 @@ public static class GameScene
 {
     public static void Create()
     {
-        GameObject cam = Obj("Main Camera");
-        cam.tag = "MainCamera";
-        cam.transform.position = new Vector3(0, 0, -10);
-        cam.AddComponent<Camera>().orthographicSize = 5;
+        MainCamera();
         float halfWidth = 5f * Screen.width / Screen.height;
         Wall("LeftWall", -halfWidth - 0.5f, 0, 1, 12);
         Wall("RightWall", halfWidth + 0.5f, 0, 1, 12);

@@ -8,10 +8,7 @@ public static class MapScene
 {
     public static void Create()
     {
-        GameObject cam = Obj("Main Camera");
-        cam.tag = "MainCamera";
-        cam.transform.position = new Vector3(0, 0, -10);
-        cam.AddComponent<Camera>().orthographicSize = 5;
+        MainCamera();
 
         Transform ui = Obj("Canvas").transform;
         Image Img(string name, Transform parent) => Obj(name, parent).AddComponent<Image>();
