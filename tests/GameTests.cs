@@ -6,7 +6,7 @@ using Xunit;
 using static GameManager.GameState;
 using static BlockBase.TypeBrick;
 
-// The level scene (issue 6, jobs 4-11, 13, 17, and the rules beneath them), played through the host's commands.
+// The level scene and the rules beneath it, played through the host's commands.
 public class GameTests : World
 {
     static LevelsManager Levels => LevelsManager.Instance;
