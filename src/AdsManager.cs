@@ -169,10 +169,6 @@ public class AdsManager : MonoBehaviour
 
         Result = true;
         callbackAds.Invoke(true);
-
-        string type = args.Type;
-        double amount = args.Amount;
-
     }
 
     private void HandleRewardBasedVideoFailedToLoad(object sender, AdFailedToLoadEventArgs e)

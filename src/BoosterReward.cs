@@ -52,13 +52,13 @@ public class BoosterReward : MonoBehaviour
     }
     public void Close()
     {
-        transform.transform.DOMoveX(_startPos.x, 0.4f);
+        transform.DOMoveX(_startPos.x, 0.4f);
     }
     public void Open()
     {
         if (AdsManager.Instance && AdsManager.Instance.IsAdReady() )
         {
-            transform.transform.DOMoveX(-20, 0.4f);
+            transform.DOMoveX(-20, 0.4f);
         }
     }
 }

@@ -93,7 +93,7 @@ public class DailyBonus : MonoBehaviour
             {
                 if(!lockDailyBonus)
 				{
-                    _timeText.text = string.Format("Get Bonus Now!");
+                    _timeText.text = "Get Bonus Now!";
                 }
 
                 if (!_showedDailyOnce && CP_Manager.Instance && !CP_Manager.Instance.ReadyToCP)

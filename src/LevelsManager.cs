@@ -83,7 +83,7 @@ public class LevelsManager : MonoBehaviour
 
         itemsDB = Resources.Load("Levels/" + level) as TextAsset;
 
-        string filecontent = itemsDB.text.ToString();
+        string filecontent = itemsDB.text;
         string[] fileLines = filecontent.Split(new string[] { "\n" }, System.StringSplitOptions.RemoveEmptyEntries);
         if (string.IsNullOrEmpty(fileLines.ToString()))
         {
@@ -93,11 +93,11 @@ public class LevelsManager : MonoBehaviour
         for (int j = 0; j < fileLines.Length; j++)
         {
             string[] chars = fileLines[j].Split(' ');
-            if (j == 0){int.TryParse(fileLines[j].ToString(), out LevelNumber); }
-            else if (j == 1){int.TryParse(fileLines[j].ToString(), out LimitLevel);}
-            else if (j == 2){int.TryParse(fileLines[j].ToString(), out TargetStar1);}
-            else if (j == 3){int.TryParse(fileLines[j].ToString(), out TargetStar2);}
-            else if (j == 4){int.TryParse(fileLines[j].ToString(), out TargetStar3);}
+            if (j == 0){int.TryParse(fileLines[j], out LevelNumber); }
+            else if (j == 1){int.TryParse(fileLines[j], out LimitLevel);}
+            else if (j == 2){int.TryParse(fileLines[j], out TargetStar1);}
+            else if (j == 3){int.TryParse(fileLines[j], out TargetStar2);}
+            else if (j == 4){int.TryParse(fileLines[j], out TargetStar3);}
             else 
             {
                 for (int k = 0; k < COL; k++)
@@ -129,11 +129,11 @@ public class LevelsManager : MonoBehaviour
         float camera_height = (float) (Camera.main.orthographicSize * 2.0);
 
 
-        startY = (float)(camera_height * 0.65f) / 2.0f;
+        startY = camera_height * 0.65f / 2.0f;
         float width = camera_width;
         startX = -camera_width / 2.0f;
 
-        float localDistadnceBrick = (float)width * DistanceBrickSpace;
+        float localDistadnceBrick = width * DistanceBrickSpace;
 
         width *= 0.1f - DistanceBrickSpace;
 
@@ -184,7 +184,7 @@ public class LevelsManager : MonoBehaviour
 
         }
 
-        parentBrick.transform.localPosition = new Vector3(parentBrick.transform.localPosition.x, 0.45f + (5.46f - (float)camera_width) *0.1f, parentBrick.transform.localPosition.z);
+        parentBrick.transform.localPosition = new Vector3(parentBrick.transform.localPosition.x, 0.45f + (5.46f - camera_width) *0.1f, parentBrick.transform.localPosition.z);
     }
 
     public void GenerateBomb (Vector2 pos, Vector2 scale)
@@ -268,7 +268,7 @@ public class LevelsManager : MonoBehaviour
     {
         itemsDB = Resources.Load("Levels/" + level) as TextAsset;
 
-        string filecontent = itemsDB.text.ToString();
+        string filecontent = itemsDB.text;
         string[] fileLines = filecontent.Split(new string[] { "\n" }, System.StringSplitOptions.RemoveEmptyEntries);
         if (string.IsNullOrEmpty(fileLines.ToString()))
         {
@@ -277,7 +277,7 @@ public class LevelsManager : MonoBehaviour
 
 
         int temp;
-        int.TryParse(fileLines[1].ToString(), out temp);
+        int.TryParse(fileLines[1], out temp);
 
 
         return temp;

@@ -9,12 +9,12 @@ public class PaddleScript : MonoBehaviour
     [SerializeField] private GameObject paddle;
     float _scaleX;
 
-    [HeaderAttribute("[Paddle Size]")]
-    [SerializeField] Vector2 paddleXLargeSize = (Vector2)new Vector3(1.2f, 3.5f);
-    [SerializeField] Vector2 paddleLargeSize = (Vector2)new Vector3(0.8f,3);
-    [SerializeField] Vector2 paddleRegularSize = (Vector2)new Vector3(0.55f,2.6f);
+    [Header("[Paddle Size]")]
+    [SerializeField] Vector2 paddleXLargeSize = new Vector2(1.2f, 3.5f);
+    [SerializeField] Vector2 paddleLargeSize = new Vector2(0.8f,3);
+    [SerializeField] Vector2 paddleRegularSize = new Vector2(0.55f,2.6f);
 
-    [HeaderAttribute("[Collider Size]")]
+    [Header("[Collider Size]")]
     [SerializeField] Vector2 colliderXLargeSize = new Vector2(2.6f,0.2f);
     [SerializeField] Vector2 colliderLargeSize = new Vector2(1.75f,0.1f);
     [SerializeField] Vector2 colliderRegularSize = new Vector2(1.2f,0.1f);

@@ -15,9 +15,7 @@ public class RateUs :  MonoBehaviour
 
         if(LevelsManager.Instance != null)
         {
-            string analyticsName = "rate_us";
-
-            Analytics.CustomEvent(analyticsName, new System.Collections.Generic.Dictionary<string, object>
+            Analytics.CustomEvent("rate_us", new System.Collections.Generic.Dictionary<string, object>
             {{"Level", LevelsManager.Instance.LevelNumber }});
         }
     }

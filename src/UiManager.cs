@@ -117,7 +117,7 @@ public class UiManager : MonoBehaviour
 
         var Score = GameManager.Instance.Score;
         _score.text = Score.ToString();
-        _barFill.fillAmount = Mathf.Clamp((float) Score / _sliderBar.maxValue, 0f, 1f);
+        _barFill.fillAmount = Mathf.Clamp(Score / _sliderBar.maxValue, 0f, 1f);
         CheckTargetStars(Score);
     }
 
@@ -233,7 +233,7 @@ public class UiManager : MonoBehaviour
 
     private IEnumerator ScoreRun(float time)
     {
-        _winScore.text = 0.ToString();
+        _winScore.text = "0";
 
         yield return new WaitForSeconds(.35f);
         ShowBanner();
@@ -407,10 +407,8 @@ public class UiManager : MonoBehaviour
         if (AdsManager.Instance != null)
             AdsManager.Instance.HideBanner();
 
-        const string eventName = "reward_continue";
-        var obj = new System.Collections.Generic.Dictionary<string, object>();
-        obj.Add("Level", LevelsManager.Instance.LevelNumber);
-        UnityEngine.Analytics.Analytics.CustomEvent(eventName, obj);
+        UnityEngine.Analytics.Analytics.CustomEvent("reward_continue", new System.Collections.Generic.Dictionary<string, object>
+        {{"Level", LevelsManager.Instance.LevelNumber }});
 
         _againButton.interactable = true;
 
