@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class BallScript : MonoBehaviour
 {
-    Vector3 velocityTemp;
+    Vector3 pausedPosition;
     int countHitBlock;
     Rigidbody2D _rigidbody;
     int countHitPaddle;
@@ -22,7 +22,7 @@ public class BallScript : MonoBehaviour
         _rigidbody = GetComponent<Rigidbody2D>();
         _rigidbody.velocity = Vector2.zero ;
         isFireBall = false;
-        velocityTemp = Vector2.zero;
+        pausedPosition = Vector2.zero;
     }
 	
 	// Update is called once per frame
@@ -35,9 +35,9 @@ public class BallScript : MonoBehaviour
                 _rigidbody.interpolation = RigidbodyInterpolation2D.Interpolate;
             }
 
-            if (velocityTemp != Vector3.zero)
+            if (pausedPosition != Vector3.zero)
             {
-                velocityTemp = Vector3.zero;
+                pausedPosition = Vector3.zero;
             }
 
             if (countHitBlock < 3)
@@ -70,11 +70,11 @@ public class BallScript : MonoBehaviour
         }
         else if (GameManager.Instance.CurrentGameState == GameManager.GameState.Pause)
         {
-            if (velocityTemp == Vector3.zero)
+            if (pausedPosition == Vector3.zero)
             {
-                velocityTemp = transform.position;
+                pausedPosition = transform.position;
             }
-            transform.position = velocityTemp;
+            transform.position = pausedPosition;
             _rigidbody.interpolation = RigidbodyInterpolation2D.None;
             print(transform.position);
         }
@@ -139,9 +139,9 @@ public class BallScript : MonoBehaviour
         }
         if (col.gameObject.tag == "Paddle")
         {
-            Vector2 star = col.transform.position;
+            Vector2 start = col.transform.position;
             Vector2 end = gameObject.transform.position;
-            Vector2 vectorToTarget = end - star;
+            Vector2 vectorToTarget = end - start;
             Vector2 direct = vectorToTarget.normalized;
            _rigidbody.velocity = direct * _speedY;
 

@@ -216,11 +216,11 @@ public class CP_Manager : MonoBehaviour
         _reference.Child("Downloads").GetValueAsync().ContinueWithOnMainThread(task => {
             if (!task.IsFaulted && !task.IsCanceled)
             {
-                string t = task.Result.Value.ToString();
+                string downloads = task.Result.Value.ToString();
                 int totalDownloads;
-                Int32.TryParse(t, out totalDownloads);
+                Int32.TryParse(downloads, out totalDownloads);
                 totalDownloads += 1;
-                Debug.Log("Downloads " + t);
+                Debug.Log("Downloads " + downloads);
                 if (PlayerPrefs.GetInt("newplayer") == 0)
                     IncreaseDownload(totalDownloads);
             }

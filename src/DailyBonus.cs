@@ -85,7 +85,7 @@ public class DailyBonus : MonoBehaviour
     }
     private void CheckDailyBonus()
     {
-        TimeSpan t = _nexTime.Subtract(DateTime.Now);
+        TimeSpan timeLeft = _nexTime.Subtract(DateTime.Now);
         
         if (DateTime.Now >= _nexTime)
         {
@@ -113,18 +113,18 @@ public class DailyBonus : MonoBehaviour
                 return;
             }
         }
-        if (t.Days > 0)
+        if (timeLeft.Days > 0)
         {
             if (!lockDailyBonus)
             {
-                _timeText.text = new DateTime(t.Ticks).ToString("dd:HH:mm:ss");
+                _timeText.text = new DateTime(timeLeft.Ticks).ToString("dd:HH:mm:ss");
             }
         }
         else
         {
             if (!lockDailyBonus)
             {
-                _timeText.text = new DateTime(t.Ticks).ToString("HH:mm:ss");
+                _timeText.text = new DateTime(timeLeft.Ticks).ToString("HH:mm:ss");
             }
         }
         if (_watchVideoButton.interactable)
@@ -169,11 +169,11 @@ public class DailyBonus : MonoBehaviour
         _currentDayBonus.SetUsed(true, _currentDayBonus.Name);
         _showedDailyOnce = false;
         GetCurrentDailyBonusModel();
-        int g = PlayerPrefs.GetInt("GotBonus");
-        g++;
-        PlayerPrefs.SetInt("GotBonus", g);
+        int gotBonus = PlayerPrefs.GetInt("GotBonus");
+        gotBonus++;
+        PlayerPrefs.SetInt("GotBonus", gotBonus);
         if (CP_Manager.Instance)
-            CP_Manager.Instance.PostCountGotBonus(g);
+            CP_Manager.Instance.PostCountGotBonus(gotBonus);
         if (PlayerPrefs.GetInt("day9") == 0)
         {
             int id = PlayerPrefs.GetInt("notify_bonus_id");

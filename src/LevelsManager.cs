@@ -162,21 +162,21 @@ public class LevelsManager : MonoBehaviour
 
                     int matX = (int) matrix[i,j];
 
-                    GameObject buff = Instantiate(GetPrefab(Mathf.Abs(matX)), position, Quaternion.identity);
+                    GameObject newBrick = Instantiate(GetPrefab(Mathf.Abs(matX)), position, Quaternion.identity);
 
-                    SetBlockMaterial(buff, Mathf.Abs(matX));
+                    SetBlockMaterial(newBrick, Mathf.Abs(matX));
 
-                    buff.transform.SetParent(parentBrick.transform);
-                    buff.tag = "Brick";
+                    newBrick.transform.SetParent(parentBrick.transform);
+                    newBrick.tag = "Brick";
                     if(matX < 0)
-                        buff.GetComponent<BlockSimple>().SetFader();
-                   Bricks.Add(buff);
+                        newBrick.GetComponent<BlockSimple>().SetFader();
+                   Bricks.Add(newBrick);
                    
                    if (doAnimationCreateBrick)
                     {
-                        var scale = buff.transform.localScale;
-                        buff.transform.DOScale(0f, 0f);
-                        buff.transform.DOScale(scale, 0.5f).SetDelay(delay);
+                        var scale = newBrick.transform.localScale;
+                        newBrick.transform.DOScale(0f, 0f);
+                        newBrick.transform.DOScale(scale, 0.5f).SetDelay(delay);
                         delay += 0.006f;
                     }
                 }
@@ -276,11 +276,11 @@ public class LevelsManager : MonoBehaviour
         }
 
 
-        int temp;
-        int.TryParse(fileLines[1], out temp);
+        int limit;
+        int.TryParse(fileLines[1], out limit);
 
 
-        return temp;
+        return limit;
 
     }
 }

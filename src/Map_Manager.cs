@@ -41,15 +41,15 @@ public class Map_Manager : MonoBehaviour {
             _rateUsButton.SetActive(false);
         }
 
-        int temp = PlayerPrefs.GetInt("CurrentLevel");
+        int current = PlayerPrefs.GetInt("CurrentLevel");
         int last = PlayerPrefs.GetInt("LastLevel");
 
        
 
-        if (temp > last)
+        if (current > last)
         {
-            PlayerPrefs.SetInt("LastLevel", temp);
-            last = temp;
+            PlayerPrefs.SetInt("LastLevel", current);
+            last = current;
            
         }
 
@@ -83,11 +83,11 @@ public class Map_Manager : MonoBehaviour {
                 
                 Vector3 position = LevelsButtons[j].transform.position;
                 position.y += DistanceBetweenBtn * i;
-                GameObject buff = Instantiate(LevelsButtons[j].gameObject, position, Quaternion.identity);
-                buff.GetComponent<Level>().SetLevel(k++);
-                buff.transform.SetParent(allLevels.gameObject.transform);
-                buff.transform.localScale = LevelsButtons[j].transform.localScale;
-                levels.Add(buff);
+                GameObject copy = Instantiate(LevelsButtons[j].gameObject, position, Quaternion.identity);
+                copy.GetComponent<Level>().SetLevel(k++);
+                copy.transform.SetParent(allLevels.gameObject.transform);
+                copy.transform.localScale = LevelsButtons[j].transform.localScale;
+                levels.Add(copy);
                 maxLevel--;
 
             }

@@ -254,13 +254,13 @@ public class UiManager : MonoBehaviour
 
         yield return new WaitForSeconds(.3f);
 
-        int increaseI = Mathf.Max(1, Mathf.FloorToInt(GameManager.Instance.Score * 0.04f));
+        int step = Mathf.Max(1, Mathf.FloorToInt(GameManager.Instance.Score * 0.04f));
 
         bool star1Sound = false;
         bool star2Sound = false;
         bool star3Sound = false;
 
-        for (int i = 0; i <= GameManager.Instance.Score; i += increaseI)
+        for (int i = 0; i <= GameManager.Instance.Score; i += step)
         {
             yield return new WaitForSeconds(time);
             _winScore.text = i.ToString();
