@@ -148,9 +148,9 @@ public class AdsManager : MonoBehaviour
 
     #region reward video
 
-    public void ShowRewardedVideo(Action<bool> callbAction)
+    public void ShowRewardedVideo(Action<bool> callback)
     {
-        callbackAds = callbAction;
+        callbackAds = callback;
         Result = false;
         if (RewardBasedVideoAd.Instance.IsLoaded())
         {

@@ -133,8 +133,8 @@ public class BallScript : MonoBehaviour
             countHitBlock++;
             if (countHitBlock > 2 )
             {
-                StartCoroutine(ChangeBrickToTigger(col.gameObject,0,true));
-                StartCoroutine(ChangeBrickToTigger(col.gameObject, 0.4f, false));
+                StartCoroutine(ChangeBrickToTrigger(col.gameObject,0,true));
+                StartCoroutine(ChangeBrickToTrigger(col.gameObject, 0.4f, false));
             }
         }
         if (col.gameObject.tag == "Paddle")
@@ -160,7 +160,7 @@ public class BallScript : MonoBehaviour
         GameManager.Instance.BallCollider(other.gameObject);
     }
 
-    IEnumerator ChangeBrickToTigger(GameObject brick , float time , bool flag)
+    IEnumerator ChangeBrickToTrigger(GameObject brick , float time , bool flag)
     {
         yield return new WaitForSeconds(time);
 

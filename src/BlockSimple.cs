@@ -8,7 +8,7 @@ public class BlockSimple : BlockBase
 {
     int _liveCount;
     int count;
-    Collider2D _collder;
+    Collider2D _collider;
 
     [SerializeField]
     Sprite blue,green, white, red, purple , yellow ,
@@ -19,7 +19,7 @@ public class BlockSimple : BlockBase
     void Start()
     {
         SetSprite(CurrentType);
-        _collder = GetComponent<Collider2D>();
+        _collider = GetComponent<Collider2D>();
     }
 
     void SetSprite(TypeBrick type)
@@ -163,7 +163,7 @@ public class BlockSimple : BlockBase
         {
             item.DOFade(0, 0.4f).OnComplete(() =>
             {
-                _collder.enabled = false;
+                _collider.enabled = false;
             });
 
         }
@@ -174,7 +174,7 @@ public class BlockSimple : BlockBase
             {
                 item.DOFade(1, 0.4f).OnComplete(() =>
                 {
-                    _collder.enabled = true;
+                    _collider.enabled = true;
                 });
             }
             yield return new WaitForSeconds(5);
@@ -182,7 +182,7 @@ public class BlockSimple : BlockBase
             {
                 item.DOFade(0, 0.6f).OnComplete(() =>
                 {
-                    _collder.enabled = false;
+                    _collider.enabled = false;
                 });
             }
         }
@@ -190,7 +190,7 @@ public class BlockSimple : BlockBase
         {
             item.DOFade(1, 0).OnComplete(() =>
             {
-                _collder.enabled = true;
+                _collider.enabled = true;
             });
         }
     }

@@ -17,7 +17,7 @@ public class DailyBonus : MonoBehaviour
     [SerializeField]
     private List<DailyModel> _days;
     private DailyModel _currentDayBonus;
-    private DateTime _nexTime;
+    private DateTime _nextTime;
     private bool lockDailyBonus;
 
     [SerializeField]
@@ -30,7 +30,7 @@ public class DailyBonus : MonoBehaviour
         {
             PlayerPrefs.SetString("bonusday", DateTime.Now.ToString());
         }
-        _nexTime = DateTime.Parse(PlayerPrefs.GetString("bonusday"));
+        _nextTime = DateTime.Parse(PlayerPrefs.GetString("bonusday"));
         if(PlayerPrefs.GetInt("5") < 2)
         {
             _showedDailyOnce = true;
@@ -85,11 +85,11 @@ public class DailyBonus : MonoBehaviour
     }
     private void CheckDailyBonus()
     {
-        TimeSpan timeLeft = _nexTime.Subtract(DateTime.Now);
+        TimeSpan timeLeft = _nextTime.Subtract(DateTime.Now);
         
-        if (DateTime.Now >= _nexTime)
+        if (DateTime.Now >= _nextTime)
         {
-            if (DateTime.Now.Date >= _nexTime.Date)
+            if (DateTime.Now.Date >= _nextTime.Date)
             {
                 if(!lockDailyBonus)
 				{
@@ -164,7 +164,7 @@ public class DailyBonus : MonoBehaviour
         if(_watchVideoButton.GetComponentInChildren<Text>())
             _watchVideoButton.GetComponentInChildren<Text>().color = _watchVideoButton.colors.disabledColor;
         PlayerPrefs.SetString("bonusday", DateTime.Now.AddHours(24).ToString());
-        _nexTime = DateTime.Parse(PlayerPrefs.GetString("bonusday"));
+        _nextTime = DateTime.Parse(PlayerPrefs.GetString("bonusday"));
         PlayerPrefs.SetInt(_currentDayBonus.Name, 1);
         _currentDayBonus.SetUsed(true, _currentDayBonus.Name);
         _showedDailyOnce = false;

@@ -133,7 +133,7 @@ public class LevelsManager : MonoBehaviour
         float width = camera_width;
         startX = -camera_width / 2.0f;
 
-        float localDistadnceBrick = width * DistanceBrickSpace;
+        float localDistanceBrick = width * DistanceBrickSpace;
 
         width *= 0.1f - DistanceBrickSpace;
 
@@ -144,12 +144,12 @@ public class LevelsManager : MonoBehaviour
         for (int i = 0; i < ROW; ++i)
         {
             x = -brick.transform.localScale.x / 2;
-            x -= localDistadnceBrick/2;
-            y += brick.transform.localScale.y + localDistadnceBrick;
+            x -= localDistanceBrick/2;
+            y += brick.transform.localScale.y + localDistanceBrick;
 
             for (int j = 0; j < COL; ++j)
             {
-                x += brick.transform.localScale.x + localDistadnceBrick;
+                x += brick.transform.localScale.x + localDistanceBrick;
 
                 if (matrix[i, j] != 20 && matrix[i, j] != 99 && matrix[i,j] != 0) 
                 {
